@@ -32,7 +32,6 @@ namespace FpsRestClients
 
             return new FpsSaleResponse
             {
-                Code = FpsResponseCode.Approved,
                 SaleToken = token,
                 Payload = $"{this._server}/qr/{token}?sum={sum:0.00}"
             };
@@ -105,7 +104,7 @@ namespace FpsRestClients.Models
     {
     }
 
-    public class FpsSaleResponse : FpsResponse
+    public class FpsSaleResponse
     {
         public string SaleToken { get; set; }
 

@@ -157,10 +157,6 @@ namespace Resto.Front.Api.Data.Payments
 {
     public interface IPaymentType
     {
-        Guid Id { get; }
-
-        string Name { get; }
-
         /// <summary>The key of the payment system that an external payment type is bound to; null for others.</summary>
         string PaymentSystemKey { get; }
     }

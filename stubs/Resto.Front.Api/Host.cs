@@ -168,8 +168,6 @@ namespace Resto.Front.Api.Host
 
     public class PaymentType : IPaymentType
     {
-        public Guid Id { get; } = Guid.NewGuid();
-
         public string Name { get; set; }
 
         public string PaymentSystemKey { get; set; }
@@ -193,10 +191,6 @@ namespace Resto.Front.Api.Host
     }
 
     public class Screen : IScreen
-    {
-    }
-
-    public class OrderPayScreen : IOrderPayScreen
     {
     }
 

@@ -54,7 +54,7 @@ namespace Plugin.Tests
             var item = order.Items.Last();
             Assert.Equal(2, order.Items.Count);
             Assert.Equal(200m, item.Sum);
-            Assert.Equal("NewPay", item.PaymentType.Name);
+            Assert.Equal("new_pay_key", item.PaymentType.PaymentSystemKey);
             Assert.Equal("token", item.CustomData.GetObjectFromJson<NewPayPaymentDataContext>().SaleToken);
         }
     }
