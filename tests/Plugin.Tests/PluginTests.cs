@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Plugin.App;
 using Xunit;
@@ -29,6 +30,22 @@ namespace Plugin.Tests
             Assert.Equal(600, config.PayLifetimeInSecond);
             Assert.True(config.UseVoiceTemplate);
             Assert.Equal(PosKey, config.PosKey);
+
+            var file = Path.Combine(Path.GetDirectoryName(typeof(NewPayPlugin).Assembly.Location), "config.json");
+            var json = File.ReadAllText(file);
+            File.Delete(Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), "pos_fps.key"));
+            try
+            {
+                File.WriteAllText(file, json.Replace("\"fps_pos_key\": null", "\"fps_pos_key\": \"config-key\""));
+                using (new NewPayPlugin())
+                {
+                    Assert.Equal("config-key", PluginContext.FpsConfig.PosKey);
+                }
+            }
+            finally
+            {
+                File.WriteAllText(file, json);
+            }
         }
 
         [Fact]

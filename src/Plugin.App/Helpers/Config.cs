@@ -126,7 +126,7 @@ namespace Plugin.App.Helpers
             var fpsConfig = JsonConvert.DeserializeObject<FpsConfig>(File.ReadAllText(filePath));
 
             // Получаем ключ кассы для обратной-совместимости со старыми плагинами
-            fpsConfig.PosKey = PosKeyLoad();
+            fpsConfig.PosKey = PosKeyLoad() ?? fpsConfig.PosKey;
 
             return fpsConfig;
         }
