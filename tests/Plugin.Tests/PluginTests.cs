@@ -54,11 +54,13 @@ namespace Plugin.Tests
             PluginContext.Logger.Warning("warning {Number}", 1);
             PluginContext.Logger.Information("information");
             PluginContext.Logger.Error(new InvalidOperationException("boom"), "error");
+            PluginContext.Logger.Fatal(new InvalidOperationException("fatal"), "fatal");
 
-            var lines = this.Host.Log.Lines.Skip(this.Host.Log.Lines.Count - 3).ToList();
+            var lines = this.Host.Log.Lines.Skip(this.Host.Log.Lines.Count - 4).ToList();
             Assert.Equal("WARN warning 1", lines[0]);
             Assert.Equal("INFO information", lines[1]);
             Assert.StartsWith("ERROR error System.InvalidOperationException: boom", lines[2]);
+            Assert.StartsWith("ERROR fatal System.InvalidOperationException: fatal", lines[3]);
         }
 
         [Fact]

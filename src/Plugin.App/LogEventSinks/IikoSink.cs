@@ -25,7 +25,7 @@ namespace Plugin.App.LogEventSinks
         {
             var message = logEvent.RenderMessage(this._formatProvider);
 
-            if (logEvent.Level == LogEventLevel.Error)
+            if (logEvent.Level >= LogEventLevel.Error)
             {
                 if (logEvent.Exception != null)
                 {
