@@ -152,6 +152,8 @@ namespace Plugin.Tests
             var unpaid = PluginContext.PaymentRestClient.Sale(100m).SaleToken;
             Assert.Throws<PaymentActionFailedException>(() => this._processor.ReturnPayment(
                 100m, null, Guid.Empty, Guid.Empty, null, null, null, null, Context(true, unpaid)));
+            Assert.Throws<PaymentActionFailedException>(() => this._processor.ReturnPayment(
+                100m, null, Guid.Empty, Guid.Empty, null, null, null, null, new PaymentDataContext()));
         }
 
         [Fact]

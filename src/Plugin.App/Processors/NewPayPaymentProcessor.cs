@@ -248,6 +248,7 @@ namespace Plugin.App.Processors
                 PluginContext.Logger.Error(ex,
                     "Не удалось корректно провести операцию возврата средств из-за ошибки: {ErrorMEssage}",
                     ex.Message);
+                throw new PaymentActionFailedException(ex.Message);
             }
         }
 
