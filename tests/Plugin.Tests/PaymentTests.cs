@@ -157,19 +157,28 @@ namespace Plugin.Tests
         }
 
         [Fact]
-        public void WorkerSendsQueuedReturnAndRequeuesOnException()
+        public void WorkerSendsQueuedRequestsOnceAndRequeuesFailures()
         {
             var token = this.PaidSale();
+            var pending = PluginContext.PaymentRestClient.Sale(100m).SaleToken;
             var worker = new NewPayRequestWorker(TimeSpan.FromSeconds(10), false);
-            PluginContext.NewPayRequestCacheQueue.Enqueue(new NewPayRequest { SaleToken = token, Type = NewPayRequestType.Return });
+            NewPayRequest Send(NewPayRequestType type, string saleToken)
+            {
+                PluginContext.NewPayRequestCacheQueue.Enqueue(new NewPayRequest { SaleToken = saleToken, Type = type });
+                worker.Elapsed();
+                return PluginContext.NewPayRequestCacheQueue.Dequeue();
+            }
 
-            worker.Elapsed();
-
+            Assert.Null(Send(NewPayRequestType.Return, token));
+            Assert.Null(Send(NewPayRequestType.Cancel, pending));
             Assert.Equal(FpsSaleStatus.Returned, PluginContext.PaymentRestClient.Status(token));
+            Assert.Equal(FpsSaleStatus.Canceled, PluginContext.PaymentRestClient.Status(pending));
+            Assert.Equal(token, Send(NewPayRequestType.Return, token).SaleToken);
+            Assert.Equal(NewPayRequestType.Cancel, Send(NewPayRequestType.Cancel, null).Type);
 
             PluginContext.PaymentRestClient = null;
 
-            Assert.Throws<NullReferenceException>(() => worker.Elapsed());
+            Assert.Throws<NullReferenceException>(() => Send(NewPayRequestType.Return, token));
             Assert.Equal(token, PluginContext.NewPayRequestCacheQueue.Dequeue().SaleToken);
             worker.Dispose();
         }

@@ -36,10 +36,10 @@ namespace Plugin.App.Workers
                             switch (response.CodeError)
                             {
                                 case FpsResponseCodeError.NoError:
-                                    break;
+                                    return;
                                 default:
                                     {
-                                        return;
+                                        break;
                                     }
                             }
 
@@ -53,10 +53,10 @@ namespace Plugin.App.Workers
                             switch (response.CodeError)
                             {
                                 case FpsResponseCodeError.NoError:
-                                    break;
+                                    return;
                                 default:
                                     {
-                                        return;
+                                        break;
                                     }
                             }
 
