@@ -83,11 +83,11 @@ namespace Plugin.App.Processors
                     //Дупликация попапа на второй монитор если он присутствует
                     if (ScreenHelper.GetScreen(item => !item.Primary) != null)
                     {
-                        var thread = new System.Threading.Tasks.Task(() =>
+                        var task = new System.Threading.Tasks.Task(() =>
                         {
                             PluginContext.ViewControllerSecond.ShowView(() => BlackGuestPopupView.Generator());
                         });
-                        thread.Start();
+                        task.Start();
                     }
                 }
                 catch (Exception ex)
@@ -246,7 +246,7 @@ namespace Plugin.App.Processors
             catch (Exception ex)
             {
                 PluginContext.Logger.Error(ex,
-                    "Не удалось корректно провести операцию возврата средств из-за ошибки: {ErrorMEssage}",
+                    "Не удалось корректно провести операцию возврата средств из-за ошибки: {ErrorMessage}",
                     ex.Message);
                 throw new PaymentActionFailedException(ex.Message);
             }

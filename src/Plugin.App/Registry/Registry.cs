@@ -60,14 +60,14 @@ namespace Plugin.App.Registry
         /// </returns>
         public object ReadRegistryValue(string key, object value)
         {
-            object registry = null;
+            object registryValue = null;
 
             using (RegistryKey localMachineRegistry = Microsoft.Win32.Registry.LocalMachine)
             {
                 using (RegistryKey versionControlRegistryKey =
                     localMachineRegistry.CreateSubKey(RegistryVersionControlPath))
                 {
-                    registry = versionControlRegistryKey.GetValue(key, value);
+                    registryValue = versionControlRegistryKey.GetValue(key, value);
 
                     versionControlRegistryKey.Flush();
                 }
@@ -75,7 +75,7 @@ namespace Plugin.App.Registry
                 localMachineRegistry.Flush();
             }
 
-            return registry;
+            return registryValue;
         }
 
         /// <summary>

@@ -128,7 +128,7 @@ namespace Plugin.App.Handlers.IikoNotifications
                     .SubscribeOnNavigatingToPaymentScreen(
                         new Action<IOrder, IPointOfSale, IOperationService, IViewManager>(
                             (
-                                order, pointOfSail, os, vm
+                                order, pointOfSale, os, vm
                             ) => this.NavigatingToPaymentScreen(order, os)
                         )
                     ),
